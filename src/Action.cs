@@ -241,7 +241,7 @@ namespace Cubicle
 
                 if (Renderer is StapleRenderer)
                 {
-                    ((Renderer as StapleRenderer).Percent += dt);
+                    (Renderer as StapleRenderer).Percent += dt;
                 }
 
                 // Completion falls on the first frame past 1, so the last drawn location can

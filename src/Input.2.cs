@@ -8,18 +8,6 @@ using Microsoft.Xna.Framework.Media;
 
 namespace Cubicle
 {
-    public enum Thumbsticks
-    {
-        Left,
-        Right,
-    }
-
-    public enum Triggers
-    {
-        Left,
-        Right,
-    }
-
     /// <summary>
     /// Values are powers of two so directions can be combined as bit flags, e.g. Up | Right is 6.
     /// </summary>

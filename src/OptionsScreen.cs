@@ -28,9 +28,9 @@ namespace Cubicle
         {
             this.target = target;
 
-            MenuEntries.Add(new MenuEntry("Music Volume"));
+            MenuEntries.Add(new MenuEntry("Music Volume", null));
             MenuEntries.Add(MenuEntry.BlankEntry());
-            MenuEntries.Add(new MenuEntry("Sound Volume"));
+            MenuEntries.Add(new MenuEntry("Sound Volume", null));
             MenuEntries.Add(MenuEntry.BlankEntry());
             MenuEntries.Add(new MenuEntry("Reset Highscores", OnResetScores));
         }

@@ -194,7 +194,7 @@ namespace Cubicle
             phone.LoadContent(content, type);
             computer.LoadContent(content, type);
             
-            string size = type == PlayerType.Solo ? "Large" : "Small";
+            string size = type == PlayerType.Single ? "Large" : "Small";
             foreach (Action action in actions.Values)
                 action.LoadContent(content, size);
         }
@@ -206,7 +206,7 @@ namespace Cubicle
             // Solo lasts 900 seconds (60 * 15); the score adds the unused pile room, so finishing
             // with 40 sheets gives 900 + 60 = 960. Loss at over 100 sheets scores seconds
             // survived.
-            if (type == PlayerType.Solo && totalTime >= (60 * 15))
+            if (type == PlayerType.Single && totalTime >= (60 * 15))
             {
                 HasWon = true;
                 Score = ((60 * 15) + (100 - paper.PaperCount));

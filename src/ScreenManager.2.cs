@@ -43,14 +43,6 @@ namespace Cubicle
         BottomRight,
     }
 
-    public enum Directions
-    {
-        Left,
-        Right,
-        Up,
-        Down,
-    }
-
     public enum ActionHand
     {
         Left,
