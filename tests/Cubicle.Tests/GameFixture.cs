@@ -53,6 +53,8 @@ namespace Cubicle.Tests
                 stepper = new Stepper(Game);
                 Game.Components.Add(stepper);
                 Game.Exiting += (s, e) => { ExitRequested = true; e.Cancel = true; };
+                // One update a frame, so the pads are read anew before every update the tests count.
+                Game.IsFixedTimeStep = false;
                 started.Set();
                 Game.Run();
             });
@@ -95,9 +97,8 @@ namespace Cubicle.Tests
             {
                 if (Do(condition))
                     return;
-                Frames(1);
             }
-            Assert.Fail("condition not reached in " + frames + " frames");
+            Assert.Fail("condition not reached in " + frames + " frames: " + string.Join(",", All) + " " + Do(() => DebugState()));
         }
 
         public void Hold(Buttons button, bool down, PlayerIndex pad = PlayerIndex.One)
@@ -116,6 +117,45 @@ namespace Cubicle.Tests
         {
             VirtualPads.SetAxis(pad, axis, value);
             Frames(2);
+        }
+
+        /// <summary>Moves a stick through the points, two frames each, then lets it go.</summary>
+        public void Gesture(bool left, params Vector2[] points)
+        {
+            foreach (Vector2 point in points.Append(Vector2.Zero))
+            {
+                VirtualPads.SetAxis(PlayerIndex.One, left ? VirtualPads.Axis.LeftX : VirtualPads.Axis.RightX, point.X);
+                VirtualPads.SetAxis(PlayerIndex.One, left ? VirtualPads.Axis.LeftY : VirtualPads.Axis.RightY, point.Y);
+                Frames(3);
+            }
+        }
+
+        /// <summary>
+        /// Single Player from the main menu, then through the intro pages and the shred, grab and
+        /// staple hints as a player meets them, into free play.
+        /// </summary>
+        public SinglePlayer PlayIntoRound(bool trial)
+        {
+            ToMainMenu();
+            Do(() => Guide.IsTrialMode = trial);
+            Choose("Single Player");
+            Until(() => Top is Tutorial);
+            SinglePlayer round = Find<SinglePlayer>();
+            for (int page = 0; page < 4; page++)
+                Press(Buttons.A);
+            Gesture(false, Vector2.UnitY, Vector2.UnitX);
+            Until(() => Top is Tutorial && (TutorialStates)Field(Top, "state") == TutorialStates.Grab);
+            Gesture(false, Vector2.UnitY, -Vector2.UnitX);
+            Until(() => Top is Tutorial && (TutorialStates)Field(Top, "state") == TutorialStates.Staple);
+            Gesture(true, Vector2.UnitY, -Vector2.UnitY);
+            Until(() => Top is SinglePlayer && Field(Field(round, "player"), "leftAction") == null);
+            return round;
+        }
+
+        /// <summary>Hands the round one long frame, as if that much unfrozen play had passed.</summary>
+        public void Elapse(GameScreen round, double seconds)
+        {
+            Do(() => round.HandleInput(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(seconds))));
         }
 
         public List<GameScreen> All { get { return Do(() => ((List<GameScreen>)Field(Screens, "screens")).ToList()); } }
@@ -160,6 +200,19 @@ namespace Cubicle.Tests
         }
 
         public void Dispose() { }
+
+        string DebugState()
+        {
+            SinglePlayer round = Find<SinglePlayer>();
+            if (round == null) return "";
+            object player = Field(round, "player");
+            PaperStack paper = (PaperStack)Field(player, "paper");
+            AnalogInput input = (AnalogInput)Field(player, "input");
+            return string.Format("tut={0} cur={1} left={2} right={3} count={4} L=[{5}] R=[{6}] completed={7} ringing={8} tutstate={9}",
+                Field(round, "tutorialScreen"), paper.CurrentAction.Name, (Field(player, "leftAction") as Action)?.Name, (Field(player, "rightAction") as Action)?.Name,
+                paper.PaperCount, string.Join(" ", input.LeftLocations), string.Join(" ", input.RightLocations), Field(player, "completedAction"),
+                ((Phone)Field(player, "phone")).IsRinging, Field(round, "tutorialState"));
+        }
     }
 
     [CollectionDefinition("game")]

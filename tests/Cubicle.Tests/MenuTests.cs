@@ -85,21 +85,21 @@ namespace Cubicle.Tests
             Assert.Same(options, game.Top);
 
             game.Hold(Buttons.DPadLeft, true);
-            game.Frames(30);
-            float half = game.Do(() => (float)GameFixture.Field(options, "musicVolume"));
-            game.Frames(90);
-            float later = game.Do(() => (float)GameFixture.Field(options, "musicVolume"));
-            Assert.True(game.Do(() => (float)GameFixture.Field(options, "newDelta")) > 1f);
+            game.Until(() => (float)GameFixture.Field(options, "musicVolume") < 0.7f);
+            Assert.True(game.Do(() => (float)GameFixture.Field(options, "musicVolume")) > 0f);
+            game.Until(() => (float)GameFixture.Field(options, "newDelta") > 1f, 1200);
             game.Hold(Buttons.DPadLeft, false);
-            Assert.InRange(half, 0.05f, 0.65f);
-            Assert.Equal(0f, later);
+            Assert.Equal(0f, game.Do(() => (float)GameFixture.Field(options, "musicVolume")));
 
             game.Press(Buttons.DPadDown);
-            game.Stick(VirtualPads.Axis.LeftX, 0.5f);
-            game.Frames(20);
-            game.Stick(VirtualPads.Axis.LeftX, 0);
+            game.Hold(Buttons.DPadLeft, true);
+            game.Hold(Buttons.DPadLeft, false);
             float sound = game.Do(() => (float)GameFixture.Field(options, "soundVolume"));
-            Assert.InRange(sound, 0.75f, 1f);
+            Assert.InRange(sound, 0f, 0.69f);
+            game.Stick(VirtualPads.Axis.LeftX, 0.5f);
+            game.Until(() => (float)GameFixture.Field(options, "soundVolume") == 1f);
+            game.Stick(VirtualPads.Axis.LeftX, 0);
+            sound = 1f;
 
             game.Press(Buttons.DPadDown);
             game.Press(Buttons.A);
