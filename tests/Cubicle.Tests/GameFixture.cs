@@ -136,8 +136,7 @@ namespace Cubicle.Tests
         /// </summary>
         public SinglePlayer PlayIntoRound(bool trial)
         {
-            ToMainMenu();
-            Do(() => Guide.IsTrialMode = trial);
+            ToMainMenu(trial);
             Choose("Single Player");
             Until(() => Top is Tutorial);
             SinglePlayer round = Find<SinglePlayer>();
@@ -173,11 +172,11 @@ namespace Cubicle.Tests
         }
 
         /// <summary>Back to the title as a new trial player, then A on pad One: the main menu.</summary>
-        public void ToMainMenu()
+        public void ToMainMenu(bool trial = true)
         {
             Do(() =>
             {
-                Guide.IsTrialMode = true;
+                Guide.IsTrialMode = trial;
                 Gamer.SignedInGamers[PlayerIndex.One] = null;
                 Gamer.SignedInGamers[PlayerIndex.Two] = null;
                 Screens.RemoveAll();
