@@ -69,8 +69,9 @@ namespace Cubicle
                 {
                     names[1] = "Player2";
                 }
-                else if(Input.ButtonPressedAnyone(Buttons.A, out secondPlayerIndex))
+                else if(Input.ButtonPressedAnyone(Buttons.A, out PlayerIndex joined))
                 {
+                    secondPlayerIndex = joined;
                     if (secondPlayerIndex != Input.ControllingPlayer && Gamer.SignedInGamers[secondPlayerIndex] == null)
                         Guide.ShowSignIn(1, false);
                 }

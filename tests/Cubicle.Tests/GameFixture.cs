@@ -188,14 +188,14 @@ namespace Cubicle.Tests
         }
 
         /// <summary>Moves the main menu cursor to the entry and selects it.</summary>
-        public void Choose(string entry)
+        public void Choose(string entry, PlayerIndex pad = PlayerIndex.One)
         {
             MenuScreen menu = (MenuScreen)Top;
             List<MenuEntry> entries = Do(() => (List<MenuEntry>)menu.GetType().GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu));
             for (int i = 0; i < entries.Count && entries[Do(() => (int)Field(menu, "SelectedIndex"))].Text != entry; i++)
-                Press(Buttons.DPadDown);
+                Press(Buttons.DPadDown, pad);
             Assert.Equal(entry, entries[Do(() => (int)Field(menu, "SelectedIndex"))].Text);
-            Press(Buttons.A);
+            Press(Buttons.A, pad);
         }
 
         public void Dispose() { }

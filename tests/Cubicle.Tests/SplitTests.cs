@@ -88,5 +88,21 @@ namespace Cubicle.Tests
             game.Press(Buttons.B);
             game.Until(() => game.Top is MainMenu && game.All.Count == 1);
         }
+    
+        [Fact]
+        public void PlayerSelectWaitsForTheOtherPadWhenPadTwoControls()
+        {
+            game.ToMainMenu(false);
+            game.Do(() => { game.Screens.RemoveAll(); game.Screens.AddScreen(null, new Title()); });
+            game.Press(Buttons.A, PlayerIndex.Two);
+            game.Until(() => game.Top is MainMenu);
+            game.Choose("Split Screen", PlayerIndex.Two);
+            game.Until(() => game.Top is PlayerSelect);
+            game.Frames(5);
+            Assert.Null(game.Do(() => ((string[])GameFixture.Field(game.Top, "names"))[1]));
+            game.Press(Buttons.A, PlayerIndex.One);
+            Assert.Equal("Player2", game.Do(() => ((string[])GameFixture.Field(game.Top, "names"))[1]));
+            Assert.Equal(PlayerIndex.One, game.Do(() => GameFixture.Field(game.Top, "secondPlayerIndex")));
+        }
     }
 }
