@@ -11,7 +11,8 @@ namespace Microsoft.Xna.Framework.Storage
     {
         public static readonly string Root = Path.Combine(AppContext.BaseDirectory, "Storage");
 
-        public static event EventHandler<EventArgs> DeviceChanged;
+        // The folder is never pulled out, so the device never changes.
+        public static event EventHandler<EventArgs> DeviceChanged { add { } remove { } }
 
         public bool IsConnected { get { return true; } }
 

@@ -99,7 +99,6 @@ namespace Cubicle.Tests
             game.Stick(VirtualPads.Axis.LeftX, 0.5f);
             game.Until(() => (float)GameFixture.Field(options, "soundVolume") == 1f);
             game.Stick(VirtualPads.Axis.LeftX, 0);
-            sound = 1f;
 
             game.Press(Buttons.DPadDown);
             game.Press(Buttons.A);
@@ -110,7 +109,7 @@ namespace Cubicle.Tests
             game.Press(Buttons.B);
             game.Until(() => game.Top is MainMenu);
             Assert.Equal(0f, Options.Instance.MusicVolume);
-            Assert.Equal(sound, Saved().SoundVolume);
+            Assert.Equal(1f, Saved().SoundVolume);
         }
 
         [Fact]

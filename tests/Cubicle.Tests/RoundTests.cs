@@ -23,17 +23,17 @@ namespace Cubicle.Tests
         static Phone Phone(SinglePlayer round) { return (Phone)GameFixture.Field(Player(round), "phone"); }
         static List<Action> Queue(PaperStack paper) { return (List<Action>)GameFixture.Field(paper, "currentActions"); }
 
-        string Console(string answers, System.Action act)
+        string OnConsole(string answers, System.Action act)
         {
             StringWriter output = new StringWriter();
-            TextWriter stdout = System.Console.Out;
-            System.Console.SetOut(output);
-            System.Console.SetIn(new StringReader(answers));
+            TextWriter stdout = Console.Out;
+            Console.SetOut(output);
+            Console.SetIn(new StringReader(answers));
             try { act(); }
             finally
             {
-                System.Console.SetOut(stdout);
-                System.Console.SetIn(TextReader.Null);
+                Console.SetOut(stdout);
+                Console.SetIn(TextReader.Null);
             }
             return output.ToString();
         }
@@ -235,7 +235,7 @@ namespace Cubicle.Tests
             GameOver over = (GameOver)game.Top;
             Assert.Equal(15 * 60 + 100 - count, game.Do(() => (int)GameFixture.Field(over, "score")));
 
-            string said = Console("Alice\nA very long name indeed\n1\nZoë\n1\n", () =>
+            string said = OnConsole("Alice\nA very long name indeed\n1\nZoë\n1\n", () =>
             {
                 for (int i = 0; i < 3; i++)
                 {
@@ -271,7 +271,7 @@ namespace Cubicle.Tests
             game.Until(() => game.Top is GamePurchase);
 
             SignedInGamer gamer = new SignedInGamer();
-            string said = Console("", () =>
+            string said = OnConsole("", () =>
             {
                 game.Press(Buttons.X);
                 game.Do(() => Gamer.SignedInGamers[PlayerIndex.One] = gamer);

@@ -119,6 +119,11 @@ namespace Cubicle.Tests
             Assert.Equal(900, top.Score);
         }
 
+        static void Save(int score)
+        {
+            typeof(GameOver).GetMethod("SaveScore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(new GameOver(score), null);
+        }
+
         [Fact]
         public void ScoreTableStaysSortedAndKeepsTwenty()
         {
@@ -128,7 +133,7 @@ namespace Cubicle.Tests
                 Options.Instance.HighScores = new HighScore[Options.scores_count];
                 for (int i = 0; i < Options.scores_count; i++)
                     Options.Instance.HighScores[i] = new HighScore("P" + i, 1000 - i * 10);
-                new GameOver(905).GetType().GetMethod("SaveScore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(new GameOver(905), null);
+                Save(905);
             });
             HighScore[] table = Options.Instance.HighScores;
             Assert.Equal(20, table.Length);
@@ -136,7 +141,7 @@ namespace Cubicle.Tests
             Assert.Equal(900, table[11].Score);
             Assert.Equal(820, table[19].Score);
 
-            game.Do(() => new GameOver(5).GetType().GetMethod("SaveScore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(new GameOver(5), null));
+            game.Do(() => Save(5));
             Assert.Equal(820, Options.Instance.HighScores[19].Score);
         }
 
