@@ -81,8 +81,11 @@ public static unsafe class VirtualPads
     {
         // RTLD_NOW | RTLD_NOLOAD: only a library already loaded answers.
         foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "libSDL2*.so*", SearchOption.AllDirectories))
-            if (dlopen(file, 2 | 4) != IntPtr.Zero)
-                return dlopen(file, 2 | 4);
+        {
+            IntPtr loaded = dlopen(file, 2 | 4);
+            if (loaded != IntPtr.Zero)
+                return loaded;
+        }
         return dlopen("libSDL2-2.0.so.0", 2 | 4);
     }
 
