@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
@@ -124,6 +125,12 @@ namespace Cubicle.Tests
             Assert.Equal(count + 3 * PaperStack.PaperGain, paper.PaperCount);
         }
 
+        /// <summary>Every draw between 0 and 1 comes out 0.75, so an answered call always starts the computer.</summary>
+        class HighDraws : Random
+        {
+            public override double NextDouble() { return 0.75; }
+        }
+
         [Fact]
         public void ComputerTakesTheShownButtonsAndAWrongOneRestarts()
         {
@@ -131,15 +138,19 @@ namespace Cubicle.Tests
             PaperStack paper = Paper(round);
             Phone phone = Phone(round);
             Computer computer = (Computer)GameFixture.Field(Player(round), "computer");
-            game.Do(() => { paper.AddAction(); paper.AddAction(); });
-
-            for (int call = 0; call < 20 && !computer.IsAnimating; call++)
+            FieldInfo generator = typeof(RandomHelper).GetField("random", BindingFlags.NonPublic | BindingFlags.Static);
+            Random random = game.Do(() => (Random)generator.GetValue(null));
+            game.Do(() => { paper.AddAction(); paper.AddAction(); generator.SetValue(null, new HighDraws()); });
+            try
             {
-                game.Elapse(round, 40);
+                game.Elapse(round, 33);
                 game.Until(() => phone.IsRinging);
                 game.Stick(VirtualPads.Axis.TriggerLeft, 1);
                 game.Stick(VirtualPads.Axis.TriggerLeft, 0);
-                game.Until(() => !phone.IsAnimating);
+            }
+            finally
+            {
+                game.Do(() => generator.SetValue(null, random));
             }
             Assert.True(computer.IsAnimating);
             Buttons[] face = { Buttons.A, Buttons.B, Buttons.X, Buttons.Y };
