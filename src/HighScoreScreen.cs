@@ -67,9 +67,9 @@ namespace Cubicle
                 width = (int)font.MeasureString(s).X;
 
                 // Dots fill the gap so each line reaches about textRight, e.g. a 458-pixel span,
-                // 300-pixel text and 6-pixel period give 26 dots; a line wider than the span gives
-                // a negative count, which makes the string constructor throw.
-                s = s.Insert(scr.Name.Length + 1, new string('.', (fullLength - width) / periodWidth));
+                // 300-pixel text and 6-pixel period give 26 dots; a line wider than the span gets
+                // none.
+                s = s.Insert(scr.Name.Length + 1, new string('.', Math.Max(0, (fullLength - width) / periodWidth)));
 
                 strings.Add(s);
 

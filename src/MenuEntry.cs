@@ -98,7 +98,7 @@ namespace Cubicle
 
             // Alpha is applied only during a transition; at full opacity the plain color is drawn.
             if(transitionAlpha < 1f)
-                mainColor = new Color(mainColor.R, mainColor.G, mainColor.B, transitionAlpha);
+                mainColor = mainColor * transitionAlpha;
 
             if(transitionAlpha < 1f)
                 bgColor = new Color(mainColor.R, mainColor.G, mainColor.B, transitionAlpha);

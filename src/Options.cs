@@ -45,17 +45,17 @@ namespace Cubicle
         public void StorageDevice_DeviceChanged(object sender, EventArgs e)
         {
             // A container on a disconnected device is unusable, so it is dropped here and reopened
-            // later.
-            if (container!=null && !container.StorageDevice.IsConnected)
+            // later. Loading replaces Instance, so it is Instance's container that is dropped.
+            if (Instance.container!=null && !Instance.container.StorageDevice.IsConnected)
             {
-                container.Dispose();
-                container = null;
+                Instance.container.Dispose();
+                Instance.container = null;
             }
         }
 
         public void SaveOptions()
         {
-            if (isSaving && device != null && device.IsConnected)
+            if (isSaving && device != null && device.IsConnected && container != null)
             {
                 try
                 {
@@ -72,10 +72,16 @@ namespace Cubicle
                         new string[] { "Retry", "Disable Saving"}, 0, MessageBoxIcon.Error, OnErrorSaving, null);
                 }
             }
-            else if(isSaving && (device == null || !device.IsConnected))
+            else if(isSaving)
             {
+                // What is being saved stays in Instance: a device is chosen again, its container
+                // reopened, and the values are written there.
                 device = null;
-                Initialize();
+                if (container != null)
+                    container.Dispose();
+                container = null;
+                if (!Guide.IsVisible)
+                    StorageDevice.BeginShowSelector(EndShowStorageSelector, null);
             }
             
         }
@@ -142,21 +148,27 @@ namespace Cubicle
                 container = device.EndOpenContainer(result);
                 
                 // On first run, defaults are written to create the file; otherwise loading
-                // continues with the container now open.
+                // continues with the container now open. Values already held (a save that had to
+                // choose the device again) are written instead.
                 if (!container.FileExists(file_name))
                 {
                     using (Stream stream = container.CreateFile(file_name))
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(Options));
 
-                        LoadDefaultOptions();
+                        if (Instance.HighScores == null)
+                            LoadDefaultOptions();
 
                         serializer.Serialize(stream, Instance);
                     }
                 }
-                else
+                else if (Instance.HighScores == null)
                 {
                     LoadOptions();
+                }
+                else
+                {
+                    SaveOptions();
                 }
             }
             catch (Exception)
@@ -237,7 +249,7 @@ namespace Cubicle
         static void EndShowSavingMessage(IAsyncResult result)
         {
             // Button 0 is "Yes": saving is disabled and defaults are used. Any other answer
-            // reopens the selector.
+            // reopens the selector, keeping Instance's values.
             if (Guide.EndShowMessageBox(result) == 0)
             {
                 LoadDefaultOptions();
@@ -246,7 +258,7 @@ namespace Cubicle
             else
             {
                 while (Guide.IsVisible) ;
-                Initialize();
+                StorageDevice.BeginShowSelector(EndShowStorageSelector, null);
             }
         }
     }

@@ -442,7 +442,7 @@ namespace Cubicle
                 }
                 if (rightAction != null && rightAction.IsAnimating && action.Hand == ActionHand.Right)
                     continue;
-                if (rightAction != null && rightAction.IsAnimating && (action.Name == "grab" || action.Hand == ActionHand.Left))
+                if (leftAction != null && leftAction.IsAnimating && (action.Name == "grab" || action.Hand == ActionHand.Left))
                     continue;
                 // While the left hand animates, only shred is still checked as a possible mistake.
                 if (leftAction != null && leftAction.IsAnimating && action.Name != "shred")

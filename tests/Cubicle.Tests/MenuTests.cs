@@ -125,6 +125,23 @@ namespace Cubicle.Tests
             });
             Assert.Equal(0.25f, Options.Instance.MusicVolume);
             Assert.Equal("Bea", Options.Instance.LastNameSaved);
+
+            // A save with no device chosen keeps what it saves and writes it once a device is
+            // chosen, over the old file or into a new one.
+            foreach (float volume in new[] { 0.4f, 0.5f })
+            {
+                if (volume == 0.5f)
+                    File.Delete(settings);
+                game.Do(() =>
+                {
+                    GameFixture.SetField(Options.Instance, "device", null);
+                    Options.Instance.MusicVolume = volume;
+                    Options.Instance.SaveOptions();
+                });
+                Assert.Equal(volume, Options.Instance.MusicVolume);
+                Assert.Equal(volume, Saved().MusicVolume);
+                Assert.Equal("Bea", Saved().LastNameSaved);
+            }
         }
 
         [Fact]

@@ -23,22 +23,26 @@ namespace Cubicle.Tests
             game.Do(() =>
             {
                 Options.Instance.HighScores = new HighScore[Options.scores_count];
-                Options.Instance.HighScores[0] = new HighScore("Ann", 990);
-                Options.Instance.HighScores[1] = new HighScore("Bob", 100);
+                // A name of the most characters the name entry takes, wider with its score than
+                // the dot leaders' span: the line is listed with no dots.
+                Options.Instance.HighScores[0] = new HighScore("WWWWWWWWWWWWWWW", 1000);
+                Options.Instance.HighScores[1] = new HighScore("Ann", 990);
+                Options.Instance.HighScores[2] = new HighScore("Bob", 100);
             });
             int score = 15 * 60 + 100 - Paper((Player)GameFixture.Field(round, "player")).PaperCount;
             game.Elapse(round, 15 * 60);
             game.Until(() => game.Top is GameOver);
             game.Press(Buttons.B);
             game.Until(() => game.Top is MainMenu);
-            Assert.Equal(new[] { "Ann", "Player", "Bob" }, new[] { Options.Instance.HighScores[0].Name, Options.Instance.HighScores[1].Name, Options.Instance.HighScores[2].Name });
+            Assert.Equal(new[] { "Ann", "Player", "Bob" }, new[] { Options.Instance.HighScores[1].Name, Options.Instance.HighScores[2].Name, Options.Instance.HighScores[3].Name });
             Assert.Contains("<Score>" + score + "</Score>", File.ReadAllText(Path.Combine(Microsoft.Xna.Framework.Storage.StorageDevice.Root, "Cubicle_Saves", "Cubicle_Settings.xml")));
 
             game.Choose("High Scores");
             game.Until(() => game.Top is HighScoreScreen);
             string[] lines = game.Do(() => (string[])GameFixture.Field(game.Top, "scoreStrings"));
-            Assert.Equal(3, lines.Length);
-            Assert.Matches("^Player \\.{5,} " + score + "$", lines[1]);
+            Assert.Equal(4, lines.Length);
+            Assert.Equal("WWWWWWWWWWWWWWW  1000", lines[0]);
+            Assert.Matches("^Player \\.{5,} " + score + "$", lines[2]);
             game.Press(Buttons.B);
             game.Until(() => game.Top is MainMenu);
         }
