@@ -50,8 +50,9 @@ namespace Cubicle
 
             for (int i = 0; i < words.Length; i++)
             {
-                // A word that overflows starts a new line, even a single word wider than the box.
-                if (font.MeasureString(line.ToString() + words[i]).X > width)
+                // A word that overflows starts a new line, even a single word wider than the box;
+                // the first word never does, so the result never begins with a blank line.
+                if (line.Length > 0 && font.MeasureString(line.ToString() + words[i]).X > width)
                 {
                     sb.AppendLine(line.ToString());
                     line.Remove(0, line.Length);

@@ -103,9 +103,8 @@ namespace Cubicle
             if(transitionAlpha < 1f)
                 bgColor = new Color(mainColor.R, mainColor.G, mainColor.B, transitionAlpha);
 
-            // The centered origin is measured once and cached, so changing Text afterwards keeps
-            // the old origin.
-            if(origin == Vector2.Zero && isCentered)
+            // The centered origin is measured on every draw, so it follows a changed Text.
+            if(isCentered)
                 origin = new Vector2(font.MeasureString(Text).X / 2, font.MeasureString(Text).Y / 2);
 
             if (isCentered)

@@ -33,8 +33,8 @@ namespace Cubicle
         public Options()
         {
             // hasInitialized ensures the DeviceChanged handler is attached only once even though
-            // new Options objects are created repeatedly. Initialize clears the flag, so the next
-            // constructor subscribes again.
+            // new Options objects are created repeatedly; the handler acts on Instance, so one is
+            // enough for the whole run.
             if (!hasInitialized)
             {
                 hasInitialized = true;
@@ -214,13 +214,9 @@ namespace Cubicle
 
         public static void Initialize()
         {
-            if (hasInitialized)
-                hasInitialized = false;
-
             if(Instance != null && Instance.container != null)
                 Instance.container.Dispose();
 
-            // A fresh Options re-subscribes DeviceChanged because the flag was cleared above.
             Instance = new Options();
 
             // The selector cannot open while the guide is visible.

@@ -323,9 +323,9 @@ namespace Cubicle
                 {
                     paperColor = currentActions[0].Color;
                     j = 0;
-                    // TopOfStack uses the same sway formula as the drawn sheets above MinSway, so
-                    // a grab or shred starts where the top sheet actually appears.
-                    TopOfStack = new Vector2((int)(paperStart.X + Math.Sin(sin) * (i - MinSway) * (i - MinSway) * 0.018f), paperStart.Y - i * paperOffset);
+                    // TopOfStack uses the same sway formula as the drawn sheets above MinSway, and
+                    // none at or below it, so a grab or shred starts where the top sheet appears.
+                    TopOfStack = new Vector2(i <= MinSway ? paperStart.X : (int)(paperStart.X + Math.Sin(sin) * (i - MinSway) * (i - MinSway) * 0.018f), paperStart.Y - i * paperOffset);
                 }
                 // The top sheet is skipped while it sits on the desk or while a grab or shred
                 // animation carries it, so it is never drawn twice.

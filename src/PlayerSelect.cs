@@ -57,8 +57,9 @@ namespace Cubicle
             if (names[0] == null && Gamer.SignedInGamers[Input.ControllingPlayer] != null)
                 names[0] = Gamer.SignedInGamers[Input.ControllingPlayer].Gamertag;
 
-            // Player two's name is resolved once, after some other pad has pressed A; a profile on
-            // that pad gives its gamertag, otherwise the fixed "Player2" is used.
+            // Player two's name is resolved once, after some other pad has pressed A and the sign-in
+            // guide has closed; a profile on that pad gives its gamertag, otherwise the fixed
+            // "Player2" is used.
             if (names[1] == null)
             {
                 if (secondPlayerIndex != Input.ControllingPlayer && Gamer.SignedInGamers[secondPlayerIndex] != null)
@@ -67,7 +68,7 @@ namespace Cubicle
                 }
                 else if (secondPlayerIndex != Input.ControllingPlayer)
                 {
-                    names[1] = "Player2";
+                    names[1] = Guide.IsVisible ? null : "Player2";
                 }
                 else if(Input.ButtonPressedAnyone(Buttons.A, out PlayerIndex joined))
                 {
