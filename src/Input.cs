@@ -53,12 +53,12 @@ namespace Cubicle
         private static bool isControlling = false;
 
         //The current player only for 1 player or splitscreen.
-        private static PlayerIndex ac;
+        private static PlayerIndex controllingPlayer;
         /// <summary>
         /// Only meaningful while isControlling is true; after SetControllingPlayer(null) it keeps
         /// the last player set, which GameOver2p still reads.
         /// </summary>
-        public static PlayerIndex ControllingPlayer { get { return ac; } private set { ac = value; } }
+        public static PlayerIndex ControllingPlayer { get { return controllingPlayer; } private set { controllingPlayer = value; } }
 
         //This are all the different inputs. Usually these are all you will
         //need to handle in a game and will work for GamePads.
