@@ -83,7 +83,7 @@ namespace Cubicle
 
                 Options.Instance.LastNameSaved = name;
                 // Find where the score they got fits in the scoreboard
-                for (int p = 0; p < 20; p++)
+                for (int p = 0; p < Options.scores_count; p++)
                 {
                     // The table is kept sorted high to low with nulls only at the end, so the
                     // first null slot is the next free place.
@@ -96,7 +96,7 @@ namespace Cubicle
                     {
                         // Entries from p to 18 shift down by one and index 19 is dropped, keeping
                         // the table at 20 entries.
-                        for (int k = 18; k >= p; k--)
+                        for (int k = Options.scores_count - 2; k >= p; k--)
                             Options.Instance.HighScores[k + 1] = Options.Instance.HighScores[k];
 
                         Options.Instance.HighScores[p] = scoreToAdd;

@@ -50,8 +50,8 @@ namespace Cubicle
 
             // Bars are offset from the menu origin (320, 185) so each lies in the blank row below
             // its label.
-            musicBarPosition = new Vector2(320 + 3, 185 + 35);
-            soundBarPosition = new Vector2(320 + 3, 185 + 90);
+            musicBarPosition = new Vector2(Position.X + 3, Position.Y + 35);
+            soundBarPosition = new Vector2(Position.X + 3, Position.Y + 90);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Cubicle
             {
                 // Replaces the array with an empty one of 20 slots; it is not written to storage
                 // until the options are saved.
-                Options.Instance.HighScores = new HighScore[20];
+                Options.Instance.HighScores = new HighScore[Options.scores_count];
             }
         }
 

@@ -152,7 +152,7 @@ namespace Cubicle
                 // timeToAnimate = 2, the lift (0 to 1) takes 0.5 s.
                 percent += (dt / timeToAnimate * 4);
                 // The handset swings from about 67.5 degrees (3π/8) back to zero as it lifts.
-                rotation = MathHelper.Lerp(1.1780972f, 0, percent);
+                rotation = MathHelper.Lerp(3 * MathHelper.Pi / 8, 0, percent);
                 if (percent > 1 && !hasEnabledBubble) {
                     paper.EnableSpeechBubble();
                     hasEnabledBubble = true;

@@ -209,9 +209,9 @@ namespace Cubicle
             if (type == PlayerType.Single && totalTime >= (60 * 15))
             {
                 HasWon = true;
-                Score = ((60 * 15) + (100 - paper.PaperCount));
+                Score = ((60 * 15) + (PaperStack.MaxPaper - paper.PaperCount));
             }
-            else if (paper.PaperCount > 100)
+            else if (paper.PaperCount > PaperStack.MaxPaper)
             {
                 HasLost = true;
                 Score = (int)totalTime;
