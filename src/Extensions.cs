@@ -45,7 +45,7 @@ namespace Cubicle
         public static string SeperateIntoLines(this string text, SpriteFont font, int width)
         {
             string[] words = text.Split(' ');
-            StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             StringBuilder line = new StringBuilder();
 
             for (int i = 0; i < words.Length; i++)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -32,7 +33,7 @@ namespace Cubicle
         private Vector2 stampShadowPosition;
         private Vector2 stackShadowPosition;
 
-        private Microsoft.Xna.Framework.Audio.SoundEffectInstance[] shredSounds;
+        private SoundEffectInstance[] shredSounds;
 
         public bool HasWon = false;
         public bool HasLost = false;
@@ -102,7 +103,7 @@ namespace Cubicle
 
             // Three shred sound instances are kept so PlayActionSound can skip starting another
             // while any of them is still playing.
-            shredSounds = new Microsoft.Xna.Framework.Audio.SoundEffectInstance[3];
+            shredSounds = new SoundEffectInstance[3];
             for (int i = 0; i < 3; i++)
                 shredSounds[i] = Sound.LoadInstance("Shred" + (i + 1));
         }
@@ -324,7 +325,7 @@ namespace Cubicle
                 // Returns early, leaving completedAction unset, when a shred sound is already
                 // playing.
                 for (int i = 0; i < shredSounds.Length; i++)
-                    if (shredSounds[i].State == Microsoft.Xna.Framework.Audio.SoundState.Playing)
+                    if (shredSounds[i].State == SoundState.Playing)
                         return;
                 shredSounds[RandomHelper.Max(shredSounds.Length)].Play();
             }

@@ -41,8 +41,8 @@ namespace Cubicle
             font = Content.Load<SpriteFont>("Fonts/font");
             player1.LoadContent(Content);
             player2.LoadContent(Content);
-            desk = Content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Textures/Backgrounds/SmallDesk");
-            border = Content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Textures/Small/Desk/Border");
+            desk = Content.Load<Texture2D>("Textures/Backgrounds/SmallDesk");
+            border = Content.Load<Texture2D>("Textures/Small/Desk/Border");
             topPosition = new Vector2(0, 0);
             bottomPosition = new Vector2(271, 352);
             music = new Song[2];
